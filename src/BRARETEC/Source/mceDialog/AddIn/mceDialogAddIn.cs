@@ -62,12 +62,12 @@ namespace MediaCenter.mceDialog.AddIn
                         char[] splitter = "¦".ToCharArray();
                         string[] parts = strText.Split(splitter);
 
-                        int iButtons;
-                        if (parts.Length >= 4 && int.TryParse(parts[3], out iButtons) && hControl != null)
+                        int iTimeout;
+                        if (parts.Length >= 4 && int.TryParse(parts[3], out iTimeout) && hControl != null)
                         {
                             string strImage = parts[2].Replace(@"\", @"\\");
                             if (!File.Exists(strImage)) strImage = "";
-                            hControl.Dialog(parts[1], parts[0], new object[] { 1 }, iButtons, false, strImage, null);
+                            hControl.Dialog(parts[1], parts[0], new object[] { 1 }, iTimeout, false, strImage, null);
                         }
                         base.WndProc(ref m);
                         break;
