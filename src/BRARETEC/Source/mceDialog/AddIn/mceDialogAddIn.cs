@@ -59,8 +59,7 @@ namespace MediaCenter.mceDialog.AddIn
                             : Marshal.PtrToStringUni(cds.lpData, cds.cbData / 2);
                         int iNul = strText.IndexOf('\0');
                         if (iNul >= 0) strText = strText.Substring(0, iNul);
-                        char[] splitter = "¦".ToCharArray();
-                        string[] parts = strText.Split(splitter);
+                        string[] parts = strText.Split('¦');
 
                         int iTimeout;
                         if (parts.Length >= 4 && int.TryParse(parts[3], out iTimeout) && hControl != null)
